@@ -1,0 +1,6 @@
+namespace Dorlavik.ApplicationRequirement
+{
+    public class ApplicationProperties
+    {
+    }
+}
