@@ -87,7 +87,6 @@ namespace Dorlavik.Antivirus
 
                     String strMacId = reader[2].ToString();
                     iTotalRemaniningDays = (dtExpiry - dtCurrent).Days + 1;
-                    iTotalRemaniningDays = Convert.ToInt32(strMacId);
                 }
             }
             catch (Exception ex)
