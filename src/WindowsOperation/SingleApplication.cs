@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 
 namespace Dorlavik.WindowsOperation
@@ -14,19 +15,20 @@ namespace Dorlavik.WindowsOperation
             Process current = Process.GetCurrentProcess();
             if (Process.GetProcessesByName(current.ProcessName).Length > 1)
                 return true;
-            // Under Mono another copy shows as the runtime's process, mono-sgen, with this
-            // program's exe among its modules.
+            // Under Mono another copy shows as the runtime's process, mono-sgen, whose command
+            // line names this program's exe.
             String exeName = current.ProcessName + ".exe";
             foreach (Process process in Process.GetProcessesByName("mono-sgen"))
             {
                 try
                 {
-                    if (process.Id != current.Id && process.Modules.Cast<ProcessModule>().Any(module => module.ModuleName == exeName))
+                    String[] arguments = File.ReadAllText("/proc/" + process.Id + "/cmdline").Split('\0');
+                    if (process.Id != current.Id && arguments.Any(argument => Path.GetFileName(argument) == exeName))
                         return true;
                 }
                 catch (Exception)
                 {
-                    // The process ended while its modules were read.
+                    // The process ended while its command line was read.
                 }
             }
             return false;
