@@ -45,15 +45,15 @@ namespace Dorlavik.classes.Connection
         public const String ScanHistoryPartial = "SELECT FileName, FilePath, ScanDate, FileHashName, Status FROM ScanHistory WHERE Status = 'Quarantined'";
         public const String ScanHistoryRestoreSelect = "SELECT FileName, FilePath, FileHashName FROM ScanHistory WHERE FileName = '{0}' AND Status = 'Quarantined'";
         public const String ScanHistoryRestoreUpdate = "UPDATE ScanHistory SET Status = 'Restored' WHERE FileName = '{0}' AND FilePath = '{1}'";
-        public const String ScanHistoryRemoveSelect = "SELECT FileName, FilePath, FileHashName FROM ScanHistory WHERE FileName = '{0}' AND Status = 'Quarantined'";
+        public const String ScanHistoryRemoveSelect = ScanHistoryRestoreSelect;
         public const String ScanHistoryRemoveSelectCount = "SELECT COUNT(*) FROM ScanHistory WHERE FileName = '{0}' AND Status = 'Quarantined'";
-        public const String ScanHistoryRemoveFilePathCount = "SELECT COUNT(*) FROM ScanHistory WHERE FileName = '{0}' AND FilePath = '{1}'";
+        public const String ScanHistoryRemoveFilePathCount = ScanHistoryCount;
         public const String ScanHistoryRemoveUpdate = "UPDATE ScanHistory SET Status = 'Removed' WHERE FileName = '{0}' AND FilePath = '{1}'";
         public const String ScanHistoryGetFileHashValue = "SELECT FileHashName FROM ScanHistory WHERE FileName = '{0}' AND FilePath = '{1}'";
         public const String ScanHistoryRemoveDelete = "DELETE FROM ScanHistory WHERE FileName = '{0}' AND FilePath = '{1}'";
         public const String ScanHistoryRemoveAll = "SELECT FileName, FilePath, FileHashName FROM ScanHistory WHERE Status = 'Quarantined'";
         public const String QuarantineValiditySelect = "SELECT FileName, FilePath, FileHashName FROM ScanHistory WHERE Status = 'Quarantined' AND ScanDate < '{0}'";
-        public const String QuarantineValidityUpdate = "UPDATE ScanHistory SET Status = 'Removed' WHERE FileName = '{0}' AND FilePath = '{1}'";
+        public const String QuarantineValidityUpdate = ScanHistoryRemoveUpdate;
 
         //---------------------------SCAN RESULTS----------------------------------------
         public const String ScanResultInsert = "INSERT INTO CompletedScanResults (ScanType, ScanDate, Result) VALUES ('{0}', '{1}', '{2}')";

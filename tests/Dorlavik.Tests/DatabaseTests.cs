@@ -25,7 +25,7 @@ namespace Dorlavik.Tests
             Program.SQLiteHandling();
         }
 
-        internal static Int32 CountRows(SQLiteDataReader reader)
+        private static Int32 CountRows(SQLiteDataReader reader)
         {
             Int32 count = 0;
             using (reader)
