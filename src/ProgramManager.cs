@@ -146,8 +146,8 @@ namespace Dorlavik
 
         private static void tempData(RegistryView registryView)
         {
-            using (RegistryKey registryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView).
-                OpenSubKey( registry_key))
+            using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView))
+            using (RegistryKey registryKey = baseKey.OpenSubKey( registry_key))
             {
                 foreach (string subkeyName in registryKey.GetSubKeyNames())
                 {
@@ -232,7 +232,11 @@ namespace Dorlavik
         private static string ConvertKBtoMB(string value)
         {
             string result = string.Empty;
-            float tempKb = Convert.ToInt32(value);            
+            int tempValue;
+            // A size that is not a whole number shows as an empty string.
+            if (!Int32.TryParse(value, out tempValue))
+                return result;
+            float tempKb = tempValue;
             if (tempKb < 1024f)
             {               
                 result = tempKb.ToString() + " KB";
@@ -312,8 +316,11 @@ namespace Dorlavik
                     }
                     else if (uninstall.Contains(' '))
                     {
-                        lReplace = uninstall;
-                        rReplace = uninstall.Substring(quoteIndex + 1);
+                        // An unquoted path with spaces ends at ".exe ": "C:\My App\u.exe /S"
+                        // becomes "C:\My App\u.exe" and "/S". Without it the whole string is run.
+                        int exeIndex = uninstall.IndexOf(".exe ", StringComparison.OrdinalIgnoreCase);
+                        lReplace = exeIndex != -1 ? uninstall.Substring(0, exeIndex + 4) : uninstall;
+                        rReplace = exeIndex != -1 ? uninstall.Substring(exeIndex + 5) : "";
                     }
                     else
                     {                        
@@ -334,6 +341,10 @@ namespace Dorlavik
                 uninstallSuccessfull = false;
                 System.Console.WriteLine(ex.Message);
             }
+            finally
+            {
+                UnitInstallproc.Dispose();
+            }
 
             return uninstallSuccessfull;
         }
@@ -352,7 +363,10 @@ namespace Dorlavik
             {
                 return tempKey;
             }
-            return tempKey.OpenSubKey(keyPath);
+            using (tempKey)
+            {
+                return tempKey.OpenSubKey(keyPath);
+            }
         }
 
     }

@@ -69,14 +69,19 @@ namespace Dorlavik.Tests
         }
 
         [Fact]
-        public void UninstallRunsTheQuotedUninstallCommand()
+        public void UninstallRunsTheCommandQuotedOrWithSpacesUnquoted()
         {
             AddProgram("dorlavikTestTool", "DisplayName", "Dorlavik Test Tool",
                 "UninstallString", "\"" + WriteUninstaller("uninstall.sh") + "\" /S");
+            AddProgram("dorlavikTestSpaces", "DisplayName", "Dorlavik Test Spaces",
+                "UninstallString", WriteUninstaller("un install.exe") + " /quiet");
 
             Assert.True(ProgramManager.IsApplictionInstalled("dorlavik test tool"));
             Assert.True(ProgramManager.UninstallProgram("dorlavik test tool"));
             Assert.Equal("/S", Ran());
+            Assert.True(ProgramManager.IsApplictionInstalled("Dorlavik Test Spaces"));
+            Assert.True(ProgramManager.UninstallProgram("Dorlavik Test Spaces"));
+            Assert.Equal("/quiet", Ran());
         }
 
         [Fact]
