@@ -12,8 +12,8 @@ namespace Dorlavik.Antivirus.Util
     {
         public string LogFilePath = string.Empty;
         public string ProductName = string.Empty;
-        private const string EXECUTABLES = @"\.js?$|\.msi?$|\.htm?$|\.xbs?$|\.php?$|\.bat?$|\.dat?$|\.eml?$|\.exe\$?$";
-        private const string COMPRESSED = @"\.zip?$|\.rar\$?$";
+        private const string EXECUTABLES = @"\.js$|\.msi$|\.html?$|\.xbs$|\.php$|\.bat$|\.dat$|\.eml$|\.exe$";
+        private const string COMPRESSED = @"\.zip$|\.rar$";
 
         //Return the current executable assembly path.
         public static string AssemblyPath()
@@ -85,6 +85,8 @@ namespace Dorlavik.Antivirus.Util
         public void GetSystemFolders(ref List<string> listIgnore)
         {
             ManagementObjectCollection.ManagementObjectEnumerator OMOE = null;
+            ManagementObjectSearcher Searcher = null;
+            ManagementObjectCollection Results = null;
             try
             {
                 if (listIgnore == null)
@@ -97,8 +99,9 @@ namespace Dorlavik.Antivirus.Util
                 Ms.Connect();
 
                 //Bind users to searcher
-                ManagementObjectSearcher Searcher = new ManagementObjectSearcher(Ms, Sq);
-                OMOE = Searcher.Get().GetEnumerator();
+                Searcher = new ManagementObjectSearcher(Ms, Sq);
+                Results = Searcher.Get();
+                OMOE = Results.GetEnumerator();
 
                 //Set enumerator with users.
                 if (OMOE != null)
@@ -116,6 +119,10 @@ namespace Dorlavik.Antivirus.Util
                 {
                     OMOE.Dispose();
                 }
+                if (Results != null)
+                    Results.Dispose();
+                if (Searcher != null)
+                    Searcher.Dispose();
                 
                 //Current Application directory.
                 listIgnore.Add(GetUserAppDataPath().ToLower());
