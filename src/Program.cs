@@ -45,9 +45,8 @@ namespace Dorlavik
             // CREATE A NEW THREAD TO HANDLE PROCESS
             ThreadFunctionality = new System.Threading.Thread(new System.Threading.ThreadStart(FunctionalityThread));
             ThreadFunctionality.Start();
-            // This gives table creation a one-second head start. Nothing waits for it to finish,
-            // so the database calls below can run before every table exists.
-            System.Threading.Thread.Sleep(1000);
+            // The database calls below wait until table creation has finished.
+            ThreadFunctionality.Join();
 
             // APPLICATION ACTIVATION VERSION
             int ver = Properties.Settings.Default.ActVersionPoint;
