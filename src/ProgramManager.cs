@@ -138,13 +138,13 @@ namespace Dorlavik
             // The 32-bit view is read first. A name already listed from it is skipped in the
             // 64-bit view, so the first view's attributes are kept.
             ClearAllTempList();
-            tempData(RegistryView.Registry32);
-            tempData(RegistryView.Registry64);
+            ReadInstalledPrograms(RegistryView.Registry32);
+            ReadInstalledPrograms(RegistryView.Registry64);
         }
 
 
 
-        private static void tempData(RegistryView registryView)
+        private static void ReadInstalledPrograms(RegistryView registryView)
         {
             using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView))
             using (RegistryKey registryKey = baseKey.OpenSubKey( registry_key))
@@ -290,9 +290,9 @@ namespace Dorlavik
             bool uninstallSuccessfull = false;
 
             string uninstall = string.Empty;
-            Process UnitInstallproc = new Process();
-            string lReplace = String.Empty;
-            string rReplace = String.Empty;
+            Process uninstallProcess = new Process();
+            string fileName = String.Empty;
+            string arguments = String.Empty;
             try
             {
                 // The command comes from the last IsApplictionInstalled match, not from the
@@ -303,37 +303,37 @@ namespace Dorlavik
                     int quoteIndex = uninstall.IndexOf('"', 2);
                     if (quoteIndex != -1)
                     {
-                        lReplace = uninstall.Substring(1, quoteIndex - 1);
-                        rReplace = uninstall.Substring(quoteIndex + 1);
+                        fileName = uninstall.Substring(1, quoteIndex - 1);
+                        arguments = uninstall.Substring(quoteIndex + 1);
                     }
                     else if (uninstall.Contains("MsiExec.exe"))
                     {
                         // An unquoted MsiExec command is split at its first space after index 2:
                         // "MsiExec.exe /X{id}" becomes "MsiExec.exe" and "/X{id}".
                         int spaceIndex = uninstall.IndexOf(' ', 2);
-                        lReplace = uninstall.Substring(0, spaceIndex);
-                        rReplace = uninstall.Substring(spaceIndex + 1);
+                        fileName = uninstall.Substring(0, spaceIndex);
+                        arguments = uninstall.Substring(spaceIndex + 1);
                     }
                     else if (uninstall.Contains(' '))
                     {
                         // An unquoted path with spaces ends at ".exe ": "C:\My App\u.exe /S"
                         // becomes "C:\My App\u.exe" and "/S". Without it the whole string is run.
                         int exeIndex = uninstall.IndexOf(".exe ", StringComparison.OrdinalIgnoreCase);
-                        lReplace = exeIndex != -1 ? uninstall.Substring(0, exeIndex + 4) : uninstall;
-                        rReplace = exeIndex != -1 ? uninstall.Substring(exeIndex + 5) : "";
+                        fileName = exeIndex != -1 ? uninstall.Substring(0, exeIndex + 4) : uninstall;
+                        arguments = exeIndex != -1 ? uninstall.Substring(exeIndex + 5) : "";
                     }
                     else
                     {                        
-                        lReplace = uninstall;
-                        rReplace = "";
+                        fileName = uninstall;
+                        arguments = "";
                     }
                 }
-                UnitInstallproc.StartInfo.FileName = lReplace;
-                UnitInstallproc.StartInfo.Arguments = rReplace;
-                UnitInstallproc.Start();                
+                uninstallProcess.StartInfo.FileName = fileName;
+                uninstallProcess.StartInfo.Arguments = arguments;
+                uninstallProcess.Start();                
                 // This blocks the caller until the uninstaller exits. Success means only that it
                 // started and exited; its exit code is not checked.
-                UnitInstallproc.WaitForExit();
+                uninstallProcess.WaitForExit();
                 uninstallSuccessfull = true;
             }
             catch (Exception ex)
@@ -343,7 +343,7 @@ namespace Dorlavik
             }
             finally
             {
-                UnitInstallproc.Dispose();
+                uninstallProcess.Dispose();
             }
 
             return uninstallSuccessfull;
