@@ -17,11 +17,9 @@ namespace Dorlavik.Connection
         public static int CheckForTable(string strTableName)
         {
             // Returns how many tables match the name, so 0 means the table is absent.
-            DataConnection tempQueries = new DataConnection();
+            DataConnection dataConnection = new DataConnection();
 
-            string tempString = string.Format(Queries.CheckTableExists, strTableName);
-            int tempRecordCount = tempQueries.SelectQueryCount(tempString);
-            return tempRecordCount;
+            return dataConnection.SelectQueryCount(string.Format(Queries.CheckTableExists, strTableName));
         }
 
         /// <summary>
@@ -31,7 +29,7 @@ namespace Dorlavik.Connection
         /// <param name="strQuery">The creation query.</param>
         public static void CreateTable(string strTableName, string strQuery)
         {
-            DataConnection tempQueries = new DataConnection();
+            DataConnection dataConnection = new DataConnection();
             try
             {
                 
@@ -55,13 +53,13 @@ namespace Dorlavik.Connection
                         catch
                         {
                             // The create query runs here only when restoring the backup fails.
-                            tempQueries.CreateSQLiteTable(strQuery);
+                            dataConnection.CreateSQLiteTable(strQuery);
                         }
                        
                     }
                     else
                     {
-                        tempQueries.CreateSQLiteTable(strQuery);
+                        dataConnection.CreateSQLiteTable(strQuery);
                     }
 
 
