@@ -111,9 +111,9 @@ namespace Dorlavik.Antivirus
                 strinsertcompletedscan = String.Format(Queries.ScanResultInsert, EscapeSql(strScanType), EscapeSql(strScanDate), EscapeSql(strScanResult));
                 if (_DataConnection.InsertQuery(strinsertcompletedscan))
                 {
-                    String _valpassvalue = String.Format(Queries.ScanDetailsInsert, EscapeSql(strScanDate), EscapeSql(strScanType), EscapeSql(strTimeElapsed), EscapeSql(strItemScanned), EscapeSql(strThreatsDetected), EscapeSql(strThreatsNeutralised),
+                    String strinsertscandetails = String.Format(Queries.ScanDetailsInsert, EscapeSql(strScanDate), EscapeSql(strScanType), EscapeSql(strTimeElapsed), EscapeSql(strItemScanned), EscapeSql(strThreatsDetected), EscapeSql(strThreatsNeutralised),
                                                strTotalDataScanned);
-                    _DataConnection.InsertQuery(_valpassvalue);
+                    _DataConnection.InsertQuery(strinsertscandetails);
                 }
             }
             catch (Exception err) { ErrorLog.CreateLogFile("SQLiteProcess-InsertIntoScanResultDetails" + err.Message); }
@@ -125,9 +125,9 @@ namespace Dorlavik.Antivirus
             try
             {
                 if (Settings.Default.AntAllowFullHistory)
-                    strQuery = Queries.ScanHistoryFull.ToString();
+                    strQuery = Queries.ScanHistoryFull;
                 else
-                    strQuery = Queries.ScanHistoryPartial.ToString();
+                    strQuery = Queries.ScanHistoryPartial;
             }
             catch (Exception err) { ErrorLog.CreateLogFile("SQLiteProcess-GetScanHistory" + err.Message); }
             return _DataConnection.SelectQuery(strQuery);
@@ -135,15 +135,12 @@ namespace Dorlavik.Antivirus
 
         public SQLiteDataReader GetScanResult()
         {
-            return _DataConnection.SelectQuery(Queries.ScanResultSelect.ToString());
+            return _DataConnection.SelectQuery(Queries.ScanResultSelect);
         }
 
         public Int32 GetResultsRowCount()
         {
-            String rowidquery = String.Empty;
-            rowidquery = "Select count(*) From CompletedScanResults";
-            Int32 count = _DataConnection.SelectQueryCount(rowidquery);
-            return count;
+            return _DataConnection.SelectQueryCount("Select count(*) From CompletedScanResults");
         }
 
         public SQLiteDataReader DisplayScanResult(Int32 rowid)
