@@ -35,10 +35,9 @@ namespace Dorlavik
 
             Application.EnableVisualStyles();
             // CHECK IF APPLICATION INSTANCE IS RUNNING
-            bool flag = SingleApplication.IsAlreadyRunning();
             // A second instance returns here, before it starts the table-creation thread or
             // touches the settings.
-            if (flag)
+            if (SingleApplication.IsAlreadyRunning())
             {
                 return;
             }
