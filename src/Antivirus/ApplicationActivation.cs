@@ -189,9 +189,9 @@ namespace Dorlavik.Antivirus
         }
         public static string GetResponse(string sURL)
         {
-            //  сceating the URL request
+            //  creating the URL request
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sURL);
-            // retrieve the ответ from the server
+            // retrieve the response from the server
             request.MaximumAutomaticRedirections = 4;
             request.Credentials = CredentialCache.DefaultCredentials;
             try
